@@ -52,9 +52,8 @@ namespace SuperBlade
             if (null == m_sensor)
             {
                 MessageBox.Show("Error When Connect Kinect");
-                // The constructor does not return early, so the appender setup below still runs
-                // with a null sensor.
                 Close();
+                return;
             }
 
             //添加二进制存储状态变化事件，制作Appender
@@ -281,10 +280,6 @@ namespace SuperBlade
 
         private void wordBtn_MouseUp(object sender, MouseEventArgs e)
         {
-            // The word list is told the result before the duration check below, so a take that is
-            // too short still counts as good here.
-            WordList.Instance.EndWord(!RecordFault);
-
             Button button = (Button)sender;
             TimeSpan v = DateTime.Now - RecordBeginTime;
             if (!RecordFault)
@@ -293,6 +288,7 @@ namespace SuperBlade
                 // gives ok = false in the end marker.
                 RecordFault = v.TotalMilliseconds < 1000; //小于1秒就认为识别错误
             }
+            WordList.Instance.EndWord(!RecordFault);
             m_frame_queue.Enqueue(WordSegmentFrame.EndFrame(!RecordFault));
 
             if (RecordFault)

@@ -28,7 +28,9 @@ namespace SuperBlade
             MainForm.Init(outputFile);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainForm());
+            MainForm form = new MainForm();
+            if (!form.IsDisposed)
+                Application.Run(form);
         }
     }
 }
