@@ -31,6 +31,7 @@ namespace SuperBlade
             set => m_pause = value;
         }
         private KinectAudioSource m_source;
+        private KinectSensor m_sensor;
         private bool m_pause = true;                        // 是否暂停
         private bool ExitFlag = false;
         private System.IO.MemoryStream m_buffer = new System.IO.MemoryStream();
@@ -39,6 +40,7 @@ namespace SuperBlade
 
         public override void Init(KinectSensor sensor)
         {
+            m_sensor = sensor;
             m_source = sensor.AudioSource;// 这个声音源，默认就会启动
             m_source.BeamAngleMode = BeamAngleMode.Manual;
             m_source.NoiseSuppression = true;
@@ -62,6 +64,8 @@ namespace SuperBlade
                     count = audio_stream.Read(audio_buffer, 0, 8192);
                     m_buffer.Write(audio_buffer, 0, count);
                 }
+                // The sensor runs until this last read has returned, and nothing reads it after.
+                m_sensor.Stop();
                 m_buffer.Close();
                 Console.WriteLine("Write Audio Frame");
                 // ToArray still works after the MemoryStream is closed, so the whole capture is

@@ -184,11 +184,12 @@ namespace SuperBlade
             // Draws over the colour image already in the box, so a colour frame has to arrive
             // before the first face frame.
             using (Graphics g = Graphics.FromImage(videoBox.Image))
+            using (Pen pen = new Pen(Brushes.LightYellow, 1.0f))
             {
                 for (int i = 0; i < viewFaceTriangles.Count; ++i) {
-                    g.DrawLine(new Pen(Brushes.LightYellow, 1.0f), viewFaceTriangles[i].P1, viewFaceTriangles[i].P2);
-                    g.DrawLine(new Pen(Brushes.LightYellow, 1.0f), viewFaceTriangles[i].P3, viewFaceTriangles[i].P2);
-                    g.DrawLine(new Pen(Brushes.LightYellow, 1.0f), viewFaceTriangles[i].P1, viewFaceTriangles[i].P3);
+                    g.DrawLine(pen, viewFaceTriangles[i].P1, viewFaceTriangles[i].P2);
+                    g.DrawLine(pen, viewFaceTriangles[i].P3, viewFaceTriangles[i].P2);
+                    g.DrawLine(pen, viewFaceTriangles[i].P1, viewFaceTriangles[i].P3);
                 }
             }
             videoBox.Invalidate();

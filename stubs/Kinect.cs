@@ -46,6 +46,7 @@ namespace Microsoft.Kinect
         public SkeletonStream SkeletonStream { get; } = new SkeletonStream();
         public KinectAudioSource AudioSource { get; }
         public event EventHandler<AllFramesReadyEventArgs> AllFramesReady;
+        private volatile bool m_running;
 
         private KinectSensor(string folder)
         {
@@ -62,9 +63,10 @@ namespace Microsoft.Kinect
             byte[] pixels = ReadColor(Path.Combine(Folder, "color.png"));
             SynchronizationContext context = SynchronizationContext.Current ?? new SynchronizationContext();
             DateTime started = DateTime.Now;
+            m_running = true;
             var thread = new Thread(() =>
             {
-                while (true)
+                while (m_running)
                 {
                     long timestamp = (long)(DateTime.Now - started).TotalMilliseconds;
                     context.Post(_ => AllFramesReady?.Invoke(this, new AllFramesReadyEventArgs(this, pixels, timestamp)), null);
@@ -73,6 +75,14 @@ namespace Microsoft.Kinect
             });
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        /// <summary>
+        /// Stops raising AllFramesReady.
+        /// </summary>
+        public void Stop()
+        {
+            m_running = false;
         }
 
         /// <summary>
