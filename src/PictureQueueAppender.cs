@@ -27,8 +27,7 @@ namespace SuperBlade
         public delegate void NewPictureEventHandler(ColorImageFrame frame);
         public PictureQueueAppender(ref ConcurrentQueue<AbstractFrame> queue) : base(ref queue) { }
 
-        private NewPictureEventHandler NewPictureEventContainer;
-        public event NewPictureEventHandler NewPictureEvent { add { NewPictureEventContainer += value; } remove { NewPictureEventContainer -= value; } }
+        public event NewPictureEventHandler NewPictureEvent;
 
         public override void Init(KinectSensor sensor)
         {
@@ -51,7 +50,7 @@ namespace SuperBlade
                     appendToQueue(() => pf);
                     // The preview is raised even while paused. The handler must be subscribed, or
                     // this call fails on null.
-                    NewPictureEventContainer(imageFrame);
+                    NewPictureEvent(imageFrame);
                 }
             }
         }
