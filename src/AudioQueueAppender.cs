@@ -61,7 +61,7 @@ namespace SuperBlade
                 {
                     // Read blocks until samples arrive, so the thread notices ExitFlag after its
                     // next read returns.
-                    count = audio_stream.Read(audio_buffer, 0, 8192);
+                    count = audio_stream.Read(audio_buffer, 0, audio_buffer.Length);
                     m_buffer.Write(audio_buffer, 0, count);
                 }
                 // The sensor runs until this last read has returned, and nothing reads it after.
