@@ -32,9 +32,8 @@ namespace SuperBlade
         public override void Init(KinectSensor sensor)
         {
             // Turn on the color stream to receive color frames
-            ColorImageStream m_picture_source = sensor.ColorStream;
             // 640x480 matches the fixed size of the preview box.
-            m_picture_source.Enable(ColorImageFormat.RgbResolution640x480Fps30);
+            sensor.ColorStream.Enable(ColorImageFormat.RgbResolution640x480Fps30);
 
             sensor.AllFramesReady += sensor_AllFramesReady;
         }
